@@ -3,9 +3,9 @@ using System;
 
 namespace Extensibility
 {
-    public enum ext_ConnectMode { ext_cm_AfterStartup, ext_cm_Startup, ext_cm_External, ext_cm_CommandLine }
+    public enum ext_ConnectMode { ext_cm_Startup }
 
-    public enum ext_DisconnectMode { ext_dm_HostShutdown, ext_dm_UserClosed }
+    public enum ext_DisconnectMode { ext_dm_HostShutdown }
 
     public interface IDTExtensibility2
     {

@@ -16,8 +16,6 @@ namespace OfficeStubs
 
     class RibbonControl : IRibbonControl
     {
-        public RibbonControl(string id) { Id = id; }
-        public string Id { get; }
     }
 
     static class Host
@@ -56,7 +54,7 @@ namespace OfficeStubs
                     {
                         if (control.Attribute(callback) != null)
                         {
-                            object result = Call(addin, (string)control.Attribute(callback), new RibbonControl(Id(control)), callback);
+                            object result = Call(addin, (string)control.Attribute(callback), new RibbonControl(), callback);
                             Console.WriteLine("  " + Id(control) + " " + callback + ": " + result);
                         }
                     }
@@ -69,7 +67,7 @@ namespace OfficeStubs
                     else
                     {
                         Console.WriteLine("  " + id + " onAction: " + (string)control.Attribute("onAction"));
-                        Call(addin, (string)control.Attribute("onAction"), new RibbonControl(id), "onAction");
+                        Call(addin, (string)control.Attribute("onAction"), new RibbonControl(), "onAction");
                     }
                 }
             }

@@ -12,7 +12,6 @@ namespace Microsoft.Office.Core
 
     public interface IRibbonControl
     {
-        string Id { get; }
     }
 
     // What Office hands an add-in as addInInst in OnConnection.
