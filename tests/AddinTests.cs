@@ -20,7 +20,7 @@ namespace Office12LegacyUI.Tests
     // here are the test run's own.
     public class AddinTests
     {
-        static readonly string[] Apps = { "Excel", "Outlook", "PowerPoint", "Word" };
+        internal static readonly string[] Apps = { "Excel", "Outlook", "PowerPoint", "Word" };
 
         static readonly string[] RibbonIds =
             { "Microsoft.Excel.Workbook", "Microsoft.Outlook.Mail.Read", "Microsoft.PowerPoint.Presentation", "Microsoft.Word.Document" };
@@ -62,9 +62,14 @@ namespace Office12LegacyUI.Tests
             return addin;
         }
 
+        static ResourceManager Resources(object addin)
+        {
+            return new ResourceManager("Office12LegacyUI.Properties.Resources", addin.GetType().Assembly);
+        }
+
         static string Resource(object addin, string name)
         {
-            string value = new ResourceManager("Office12LegacyUI.Properties.Resources", addin.GetType().Assembly).GetString(name);
+            string value = Resources(addin).GetString(name);
             Assert.False(string.IsNullOrEmpty(value), name);
             return value;
         }
@@ -123,13 +128,14 @@ namespace Office12LegacyUI.Tests
         public void WordGivesMarkupByVersionAndPowerPoint()
         {
             SetAddin("Word", "1", null);
+            dynamic word12 = Addin("Word", "12.0"), word14 = Addin("Word", "14.0"), word15 = Addin("Word", "15.0");
             SetAppPath("powerpnt.exe", @"C:\Program Files\Microsoft Office\Office14\");
-            Assert.Equal(Resource(Addin("Word", "14.0"), "customUI"), Addin("Word", "14.0").GetCustomUI("Microsoft.Word.Document"));
-            Assert.Equal(Resource(Addin("Word", "15.0"), "customUI15"), Addin("Word", "15.0").GetCustomUI("Microsoft.Word.Document"));
+            Assert.Equal(Resource(word14, "customUI"), word14.GetCustomUI("Microsoft.Word.Document"));
+            Assert.Equal(Resource(word15, "customUI15"), word15.GetCustomUI("Microsoft.Word.Document"));
             SetAppPath("powerpnt.exe", null);
-            Assert.Equal(Resource(Addin("Word", "12.0"), "customUI_NoPPT"), Addin("Word", "12.0").GetCustomUI("Microsoft.Word.Document"));
-            Assert.Equal(Resource(Addin("Word", "15.0"), "customUI15_NoPPT"), Addin("Word", "15.0").GetCustomUI("Microsoft.Word.Document"));
-            Assert.Equal("", Addin("Word", "15.0").GetCustomUI("Microsoft.Outlook.Mail.Read"));
+            Assert.Equal(Resource(word12, "customUI_NoPPT"), word12.GetCustomUI("Microsoft.Word.Document"));
+            Assert.Equal(Resource(word15, "customUI15_NoPPT"), word15.GetCustomUI("Microsoft.Word.Document"));
+            Assert.Equal("", word15.GetCustomUI("Microsoft.Outlook.Mail.Read"));
         }
 
         [Fact]
@@ -201,8 +207,7 @@ namespace Office12LegacyUI.Tests
             foreach (string app in Apps)
             {
                 object addin = Addin(app, "12.0");
-                ResourceSet resources = new ResourceManager("Office12LegacyUI.Properties.Resources", addin.GetType().Assembly)
-                    .GetResourceSet(System.Globalization.CultureInfo.InvariantCulture, true, true);
+                ResourceSet resources = Resources(addin).GetResourceSet(System.Globalization.CultureInfo.InvariantCulture, true, true);
                 foreach (System.Collections.DictionaryEntry entry in resources)
                 {
                     if (!((string)entry.Key).StartsWith("customUI")) continue;
