@@ -109,17 +109,19 @@ namespace Office12LegacyUI
 
                 // This subkey name matches the ProgId on the class, so the per-user settings sit
                 // beside the add-in's own registration.
-                Microsoft.Win32.RegistryKey addinkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey
-                    (@"Software\Microsoft\Office\Excel\AddIns\Excel12LegacyUIShim.Connect");
-                // A value that is not a string, such as a DWORD, fails the cast and is caught, so
-                // the add-in counts as disabled.
-                string strPluginEnabled = (string)addinkey.GetValue(@"Enabled");
-
-                // Any value other than "0" turns the add-in on. A missing key or missing value
-                // leaves it off, because the null key throws and the catch below keeps false.
-                if (strPluginEnabled != null && (strPluginEnabled != "0"))
+                using (Microsoft.Win32.RegistryKey addinkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey
+                    (@"Software\Microsoft\Office\Excel\AddIns\Excel12LegacyUIShim.Connect"))
                 {
-                    isEnabled = true;
+                    // A value that is not a string, such as a DWORD, fails the cast and is caught, so
+                    // the add-in counts as disabled.
+                    string strPluginEnabled = (string)addinkey.GetValue(@"Enabled");
+
+                    // Any value other than "0" turns the add-in on. A missing key or missing value
+                    // leaves it off, because the null key throws and the catch below keeps false.
+                    if (strPluginEnabled != null && (strPluginEnabled != "0"))
+                    {
+                        isEnabled = true;
+                    }
                 }
             }
             catch { }
@@ -133,15 +135,17 @@ namespace Office12LegacyUI
             try
             {
 
-                Microsoft.Win32.RegistryKey addinkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey
-                    (@"Software\Microsoft\Office\Excel\AddIns\Excel12LegacyUIShim.Connect");
-                string strHideRibbon = (string)addinkey.GetValue(@"HideRibbon");
-
-                // The tab is hidden only when HideRibbon is present and not "0". Without the key
-                // or the value, the tab stays visible.
-                if (strHideRibbon != null && (strHideRibbon != "0"))
+                using (Microsoft.Win32.RegistryKey addinkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey
+                    (@"Software\Microsoft\Office\Excel\AddIns\Excel12LegacyUIShim.Connect"))
                 {
-                    IsVisible = false;
+                    string strHideRibbon = (string)addinkey.GetValue(@"HideRibbon");
+
+                    // The tab is hidden only when HideRibbon is present and not "0". Without the key
+                    // or the value, the tab stays visible.
+                    if (strHideRibbon != null && (strHideRibbon != "0"))
+                    {
+                        IsVisible = false;
+                    }
                 }
             }
             catch { }

@@ -275,12 +275,14 @@ namespace Office12LegacyUI
                 // A missing key makes OpenSubKey return null and the next line throw, which the
                 // empty catch turns into "disabled"; a value stored as a number rather than a
                 // string also throws on the cast and ends up disabled.
-                Microsoft.Win32.RegistryKey RK = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\Outlook\AddIns\Outlook12LegacyUIShim.Connect");
-                string addinenabled = (string)RK.GetValue("Enabled");
+                using (Microsoft.Win32.RegistryKey RK = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\Outlook\AddIns\Outlook12LegacyUIShim.Connect"))
+                {
+                    string addinenabled = (string)RK.GetValue("Enabled");
 
-                // Any string other than "0" switches the add-in on, including an empty string.
-                if ((addinenabled != null) && (addinenabled != "0"))
-                    enabled = true;
+                    // Any string other than "0" switches the add-in on, including an empty string.
+                    if ((addinenabled != null) && (addinenabled != "0"))
+                        enabled = true;
+                }
             }
             catch
             {
@@ -300,12 +302,14 @@ namespace Office12LegacyUI
             {
                 // Same key as the enabled check, but the failure default is the opposite: a
                 // missing key or unreadable value leaves the tab shown.
-                Microsoft.Win32.RegistryKey RK = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\Outlook\AddIns\Outlook12LegacyUIShim.Connect");
-                string hideribbon = (string)RK.GetValue("HideRibbon");
+                using (Microsoft.Win32.RegistryKey RK = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\Outlook\AddIns\Outlook12LegacyUIShim.Connect"))
+                {
+                    string hideribbon = (string)RK.GetValue("HideRibbon");
 
-                // Any string other than "0" hides the tab.
-                if ((hideribbon  != null) && (hideribbon != "0"))
-                    showribbon = false;
+                    // Any string other than "0" hides the tab.
+                    if ((hideribbon  != null) && (hideribbon != "0"))
+                        showribbon = false;
+                }
             }
             catch
             {

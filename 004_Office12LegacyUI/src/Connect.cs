@@ -117,12 +117,14 @@ namespace Office12LegacyUI
             {
                 // A missing key leaves reg null, so GetValue throws and the catch keeps result
                 // false: the add-in stays off until the key exists.
-                RegistryKey reg = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\PowerPoint\AddIns\PowerPoint12LegacyUIShim.Connect");
-                // The cast throws when "Enabled" is stored as a DWORD rather than a string, which
-                // also leaves the add-in disabled; only a string other than "0" enables it.
-                string str = (string)reg.GetValue("Enabled");
-                if (str != null && str != "0")
-                    result = true;
+                using (RegistryKey reg = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\PowerPoint\AddIns\PowerPoint12LegacyUIShim.Connect"))
+                {
+                    // The cast throws when "Enabled" is stored as a DWORD rather than a string, which
+                    // also leaves the add-in disabled; only a string other than "0" enables it.
+                    string str = (string)reg.GetValue("Enabled");
+                    if (str != null && str != "0")
+                        result = true;
+                }
             }
             catch
             {
@@ -138,10 +140,12 @@ namespace Office12LegacyUI
             {
                 // A missing key, or a non-string "HideRibbon", throws into the catch and leaves
                 // the tab visible.
-                RegistryKey reg = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\PowerPoint\AddIns\PowerPoint12LegacyUIShim.Connect");
-                string str = (string)reg.GetValue("HideRibbon");
-                if (str != null && str != "0")
-                    result = false;
+                using (RegistryKey reg = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\PowerPoint\AddIns\PowerPoint12LegacyUIShim.Connect"))
+                {
+                    string str = (string)reg.GetValue("HideRibbon");
+                    if (str != null && str != "0")
+                        result = false;
+                }
             }
             catch
             {

@@ -74,13 +74,15 @@ namespace Office12LegacyUI
                 // A missing key gives null here, so GetValue throws and the catch leaves the
                 // result false; the add-in is on only when Enabled is a string value other than
                 // "0".
-                Microsoft.Win32.RegistryKey oSubKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(strSubKeyName);
-                // A DWORD value makes this cast throw, which also ends up as disabled; the switch
-                // must be stored as a string.
-                string strKeyValue = (string)oSubKey.GetValue("Enabled");
-                if (strKeyValue != null && strKeyValue != "0")
+                using (Microsoft.Win32.RegistryKey oSubKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(strSubKeyName))
                 {
-                    blnEnable = true;
+                    // A DWORD value makes this cast throw, which also ends up as disabled; the switch
+                    // must be stored as a string.
+                    string strKeyValue = (string)oSubKey.GetValue("Enabled");
+                    if (strKeyValue != null && strKeyValue != "0")
+                    {
+                        blnEnable = true;
+                    }
                 }
             }
             catch
@@ -103,12 +105,14 @@ namespace Office12LegacyUI
                 // A missing key makes OpenSubKey return null, so GetValue throws and the catch
                 // keeps the default true; the ribbon hides only when HideRibbon is a string other
                 // than "0".
-                Microsoft.Win32.RegistryKey oSubKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(strSubKeyName);
-                string strKeyValue = (string)oSubKey.GetValue("HideRibbon");
-                // レジストリキーが取得できない場合も表示する
-                if (strKeyValue != null && strKeyValue != "0")
+                using (Microsoft.Win32.RegistryKey oSubKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(strSubKeyName))
                 {
-                    blnEnable = false;
+                    string strKeyValue = (string)oSubKey.GetValue("HideRibbon");
+                    // レジストリキーが取得できない場合も表示する
+                    if (strKeyValue != null && strKeyValue != "0")
+                    {
+                        blnEnable = false;
+                    }
                 }
             }
             catch
