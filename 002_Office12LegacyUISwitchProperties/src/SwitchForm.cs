@@ -66,8 +66,11 @@ namespace Office12LegacyUISwitch
         {
             try
             {
-                string value = (string)Registry.CurrentUser.OpenSubKey(AddinKey(application)).GetValue(name);
-                return value != null && value != "0";
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(AddinKey(application)))
+                {
+                    string value = (string)key.GetValue(name);
+                    return value != null && value != "0";
+                }
             }
             catch
             {
