@@ -98,7 +98,7 @@ namespace Office12LegacyUI
         /// </returns>
         public bool Ribbon_GetVisible(Office.IRibbonControl control)
         {
-            bool blnEnable = true;
+            bool blnVisible = true;
             try
             {
                 string strSubKeyName = "Software\\Microsoft\\Office\\Word\\AddIns\\Word12LegacyUIShim.Connect";
@@ -111,13 +111,13 @@ namespace Office12LegacyUI
                     // レジストリキーが取得できない場合も表示する
                     if (strKeyValue != null && strKeyValue != "0")
                     {
-                        blnEnable = false;
+                        blnVisible = false;
                     }
                 }
             }
             catch
             { }
-            return blnEnable;
+            return blnVisible;
         }
         #region ボタンに表示するラベルを取得する
         public string Menu_GetLabel(Microsoft.Office.Core.IRibbonControl control)
