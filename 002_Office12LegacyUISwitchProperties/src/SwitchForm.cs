@@ -12,8 +12,8 @@ namespace Office12LegacyUISwitch
     {
         static readonly string[] Applications = { "Excel", "Outlook", "PowerPoint", "Word" };
         static readonly string[] Programs = { "excel.exe", "outlook.exe", "powerpnt.exe", "winword.exe" };
-        readonly CheckBox[] enabled = new CheckBox[4];
-        readonly CheckBox[] hideRibbon = new CheckBox[4];
+        readonly CheckBox[] enabled = new CheckBox[Applications.Length];
+        readonly CheckBox[] hideRibbon = new CheckBox[Applications.Length];
 
         public SwitchForm()
         {
